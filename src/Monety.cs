@@ -8,6 +8,8 @@ namespace GreatVikingsAdventures
     public class Monety
     {
         int anim;
+        public Vector2 pozycja;
+
         public Monety(int anim)
         {
             this.anim = anim;
@@ -20,5 +22,14 @@ namespace GreatVikingsAdventures
         float[] moveY = new float[] { 0, 0, 0, -2, -4, -6, -7, -8, -8, -9, -9, -10, -10, -10, -9, -9, -8, -8, -7, -6, -4, -2, 0 };
 
         string[] animFrame = new string[] { "c1", "c2", "c3", "c4", "c5", "c6" };
+
+        public string Klatka => animFrame[anim % animFrame.Length];
+
+        public float DodY => moveY[anim % moveY.Length];
+
+        public void Update()
+        {
+            anim++;
+        }
     }
 }
