@@ -23,6 +23,7 @@ namespace GreatVikingsAdventures.Tests
             if (save.HasValue)
                 Tools.SaveGame(save.Value);
             Game = Program.Create();
+            Game.IsFixedTimeStep = false; // one Update a frame: the menu reads a tap's Pressed in its Draw
             Game.RunOneFrame();
             if (!intro)
                 GameState.stateGame = GameState.StateGame.MainMenu;
