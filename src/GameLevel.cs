@@ -325,11 +325,15 @@ namespace GreatVikingsAdventures
                 heroAttr.weapon = heroAttr.weapon % 3 + 1;
             }
             if (Klik(gui, "atak", strzal))
+            {
+                sfx.Play();
                 Atak();
+            }
 
             joy = Klik(gui, "lewo", lewo, true) ? GameState.JoyState.Left : Klik(gui, "prawo", prawo, true) ? GameState.JoyState.Right : GameState.JoyState.Clear;
             if (Klik(gui, "skok", skok) && naZiemi)
             {
+                sfx.Play();
                 joy = GameState.JoyState.Up;
                 vy = -16;
             }

@@ -42,6 +42,24 @@ namespace GreatVikingsAdventures.Tests
         }
 
         [Fact]
+        public void EnemiesWalkToAndFroOnTheirGround()
+        {
+            using var gra = new Gra();
+            gra.Graj();
+            var wrog = gra.Level.wrogowie[0];
+            float start = wrog.poz.X, min = start, max = start, y = wrog.poz.Y;
+            for (int i = 0; i < 300; i++)
+            {
+                gra.Frames(1);
+                min = System.Math.Min(min, wrog.poz.X);
+                max = System.Math.Max(max, wrog.poz.X);
+                Assert.Equal(y, wrog.poz.Y);
+            }
+            Assert.InRange(start - min, 120, 2 * 64);
+            Assert.InRange(max - start, 120, 2 * 64);
+        }
+
+        [Fact]
         public void EachWeaponKillsAnEnemyWhoseCoinAddsGold()
         {
             using var gra = new Gra();
