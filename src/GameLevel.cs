@@ -38,8 +38,8 @@ namespace GreatVikingsAdventures
         public bool cQuitGame, cNextGame, cLevelComplete;
         public bool loadingStart, loadingComplete;
 
-        public int maxWidth = 1280;
-        public int maxHeight = 720;
+        int maxWidth = 1280;
+        int maxHeight = 720;
         const int gora = 80; // the map starts below the HUD
         const float wysBohatera = 90;
 

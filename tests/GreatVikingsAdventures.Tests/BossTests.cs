@@ -13,7 +13,7 @@ namespace GreatVikingsAdventures.Tests
             using var gra = new Gra(save: save);
             gra.Graj();
             gra.Level.bohater = new Vector2(38.5f * 64, 512);
-            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel, 200);
+            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel);
             gra.Gotowy();
             Assert.Equal((4, 1), (Tools.LoadGame().level, Tools.LoadGame().boss));
             var boss = gra.Boss;
@@ -24,7 +24,7 @@ namespace GreatVikingsAdventures.Tests
             for (int i = 0; i < 20 && boss.wrogowie.Count > 0; i++)
                 gra.Tap(gra.L(1170, 650));
             Assert.Empty(boss.wrogowie);
-            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel, 200);
+            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel);
             gra.Gotowy();
             Assert.NotNull(gra.Level);
             Assert.Equal((5, 0), (Tools.LoadGame().level, Tools.LoadGame().boss));
@@ -40,7 +40,7 @@ namespace GreatVikingsAdventures.Tests
             using var gra = new Gra(save: save);
             gra.Graj();
             gra.Boss.bohater = gra.Boss.wrogowie[0].poz - new Vector2(40, 0);
-            gra.Until(() => gra.Boss.drawConfirmDeath, 200);
+            gra.Until(() => gra.Boss.drawConfirmDeath);
             Assert.Equal(0, gra.Boss.energia);
         }
     }

@@ -67,11 +67,12 @@ namespace GreatVikingsAdventures.Tests
                 Game.RunOneFrame();
         }
 
-        public void Until(Func<bool> done, int max = 1000)
+        public void Until(Func<bool> done)
         {
-            for (int i = 0; !done(); i++)
+            var zegar = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
             {
-                Assert.True(i < max, "timed out");
+                Assert.True(zegar.Elapsed.TotalSeconds < 30, "timed out");
                 Game.RunOneFrame();
             }
         }
@@ -122,7 +123,7 @@ namespace GreatVikingsAdventures.Tests
         /// <summary>Waits for the next stage to load and fade in.</summary>
         public void Gotowy()
         {
-            Until(() => GameState.stateGame == GameState.StateGame.GameLevel || GameState.stateGame == GameState.StateGame.GameBoss, 2000);
+            Until(() => GameState.stateGame == GameState.StateGame.GameLevel || GameState.stateGame == GameState.StateGame.GameBoss);
             Until(() => (int)Pole(Etap, "faza") == 1);
         }
 

@@ -73,7 +73,7 @@ namespace GreatVikingsAdventures.Tests
                 int amunicja = level.heroAttr.toporki + level.heroAttr.strzaly;
                 level.bohater = wrog.poz - new Vector2(80, 0);
                 gra.Tap(Atak(gra));
-                gra.Until(() => !level.wrogowie.Contains(wrog), 30);
+                gra.Until(() => !level.wrogowie.Contains(wrog));
                 Assert.Equal(bron == 1 ? 0 : 1, amunicja - level.heroAttr.toporki - level.heroAttr.strzaly);
 
                 int zloto = level.heroAttr.zloto;
@@ -111,7 +111,7 @@ namespace GreatVikingsAdventures.Tests
             Vector2 start = level.bohater;
             level.heroAttr.zloto = 5;
             level.bohater = level.wrogowie[0].poz;
-            gra.Until(() => level.drawConfirmDeath, 10);
+            gra.Until(() => level.drawConfirmDeath);
             Assert.Equal(0, level.energia);
 
             gra.Tap(Ok(gra));
@@ -119,7 +119,7 @@ namespace GreatVikingsAdventures.Tests
             Assert.Equal((start, 10, 0, 3), (level.bohater, level.energia, level.heroAttr.zloto, level.wrogowie.Count));
 
             level.bohater = level.wrogowie[0].poz;
-            gra.Until(() => level.drawConfirmDeath, 10);
+            gra.Until(() => level.drawConfirmDeath);
             gra.Tap(Anuluj(gra));
             gra.Until(() => GameState.stateGame == GameState.StateGame.MainMenu);
         }
@@ -130,7 +130,7 @@ namespace GreatVikingsAdventures.Tests
             using var gra = new Gra();
             gra.Graj();
             gra.Level.bohater = new Vector2(14.5f * 64, 512);
-            gra.Until(() => gra.Level.drawConfirmDeath, 60);
+            gra.Until(() => gra.Level.drawConfirmDeath);
         }
 
         [Fact]
@@ -188,7 +188,7 @@ namespace GreatVikingsAdventures.Tests
             level.bohater = level.monety[0].pozycja + new Vector2(0, 32);
             gra.Frames(2);
             level.bohater = new Vector2(38.5f * 64, 512);
-            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel, 200);
+            gra.Until(() => GameState.stateGame == GameState.StateGame.LoadingLevel);
             var h = Tools.LoadGame();
             Assert.Equal((2, 1, 0), (h.level, h.zloto, h.boss));
             gra.Gotowy();

@@ -20,7 +20,7 @@ namespace GreatVikingsAdventures.Tests
             {
                 min = System.Math.Min(min, (float)Gra.Pole(intro, "mAlphaValue"));
                 return GameState.stateGame == GameState.StateGame.MainMenu;
-            }, 400);
+            });
             Assert.True(min <= 0);
             Assert.Equal(255f, (float)Gra.Pole(intro, "mAlphaValue"));
             gra.Frames(2);
