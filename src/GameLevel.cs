@@ -71,7 +71,7 @@ namespace GreatVikingsAdventures
 
         static readonly Vector2 lewo = new Vector2(60, 600), prawo = new Vector2(190, 600), bron = new Vector2(860, 600),
             skok = new Vector2(990, 600), strzal = new Vector2(1120, 600), pauza = new Vector2(1140, 20), upgrade = new Vector2(1040, 20),
-            panel = new Vector2(390, 170);
+            panel = new Vector2(390, 170), ok = panel + new Vector2(122, 200), anuluj = panel + new Vector2(286, 200);
 
         public GameLevel(Game game) : base(game)
         {
@@ -419,12 +419,12 @@ namespace GreatVikingsAdventures
             {
                 if (drawConfirmDeath)
                 {
-                    if (Klik(confirmTexture, "bt1", panel + new Vector2(122, 200)))
+                    if (Klik(confirmTexture, "bt1", ok))
                     {
                         sfx.Play();
                         Zaciemnij(GameState.BlackScreenFinish.Death);
                     }
-                    else if (Klik(confirmTexture, "bt2", panel + new Vector2(286, 200)))
+                    else if (Klik(confirmTexture, "bt2", anuluj))
                     {
                         sfx.Play();
                         Zaciemnij(GameState.BlackScreenFinish.Exit);
@@ -432,13 +432,13 @@ namespace GreatVikingsAdventures
                 }
                 else if (cConfirm)
                 {
-                    if (Klik(confirmTexture, "bt1", panel + new Vector2(122, 200)))
+                    if (Klik(confirmTexture, "bt1", ok))
                     {
                         sfx.Play();
                         cConfirm = false;
                         cQuitGame = true;
                     }
-                    else if (Klik(confirmTexture, "bt2", panel + new Vector2(286, 200)))
+                    else if (Klik(confirmTexture, "bt2", anuluj))
                     {
                         sfx.Play();
                         cConfirm = false;
@@ -572,8 +572,8 @@ namespace GreatVikingsAdventures
             DrawUi(spriteRender, confirmTexture, "panel1", panel);
             if (przyciski)
             {
-                DrawUi(spriteRender, confirmTexture, "bt1", panel + new Vector2(122, 200));
-                DrawUi(spriteRender, confirmTexture, "bt2", panel + new Vector2(286, 200));
+                DrawUi(spriteRender, confirmTexture, "bt1", ok);
+                DrawUi(spriteRender, confirmTexture, "bt2", anuluj);
             }
         }
 
