@@ -334,7 +334,6 @@ namespace GreatVikingsAdventures
             if (Klik(gui, "skok", skok) && naZiemi)
             {
                 sfx.Play();
-                joy = GameState.JoyState.Up;
                 vy = -16;
             }
 
