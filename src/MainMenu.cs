@@ -45,6 +45,7 @@ namespace GreatVikingsAdventures
         const int sklepIleBroni = 35; //ile sie kupi broni
         const int sklepCena = 300; //cena za bron
         const int ragnarCost = 10000; // cena uwolnienia Ragnara
+        const int bonusCzas = 10; // co ile minut mozna odebrac bonus za reklame
 
         private SpriteSheet guiTexture;
         private SpriteSheet selectTexture;
@@ -799,6 +800,7 @@ namespace GreatVikingsAdventures
             if (e.Success)
             {
                 heroAttr.runy += 25;
+                timeBonus1 = DateTime.UtcNow.AddMinutes(bonusCzas).Ticks;
                 Tools.SaveGame(heroAttr);
             }
         }
@@ -808,6 +810,7 @@ namespace GreatVikingsAdventures
             if (e.Success)
             {
                 heroAttr.zloto += 500;
+                timeBonus2 = DateTime.UtcNow.AddMinutes(bonusCzas).Ticks;
                 Tools.SaveGame(heroAttr);
             }
         }
@@ -885,40 +888,46 @@ namespace GreatVikingsAdventures
                 {
                     sfx.Play();
                     cRagnarNoCase = false;
-                    if (isInternetConnecion())
+                    System.Threading.Tasks.Task.Run(isInternetConnecion).ContinueWith(t =>
                     {
-                        IAdManager admanager = game.Services.GetService<IAdManager>();
-                        admanager.OnVideoReward -= GoBonus3;
-                        admanager.OnVideoReward -= GoBonus4;
-                        admanager.OnVideoReward -= GoBonus1;
-                        admanager.OnVideoReward -= GoBonus2;
+                        if (t.Result)
+                        {
+                            IAdManager admanager = game.Services.GetService<IAdManager>();
+                            admanager.OnVideoReward -= GoBonus3;
+                            admanager.OnVideoReward -= GoBonus4;
+                            admanager.OnVideoReward -= GoBonus1;
+                            admanager.OnVideoReward -= GoBonus2;
 
-                        admanager.OnVideoReward += GoBonus3;
-                        admanager.DisplayRewardedVideoAd();
-                    }
-                    else
-                    {
-                        cConfirmInternet = true;
-                    }
+                            admanager.OnVideoReward += GoBonus3;
+                            admanager.DisplayRewardedVideoAd();
+                        }
+                        else
+                        {
+                            cConfirmInternet = true;
+                        }
+                    });
                 }
                 if (TouchSelect(new Rectangle((int)sellBt4.X - 88, (int)sellBt4.Y, (int)((shopTexture.Sprite("button4").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("button4").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
                 {
                     sfx.Play();
                     cRagnarNoCase = false;
-                    if (isInternetConnecion())
+                    System.Threading.Tasks.Task.Run(isInternetConnecion).ContinueWith(t =>
                     {
-                        IAdManager admanager = game.Services.GetService<IAdManager>();
-                        admanager.OnVideoReward -= GoBonus3;
-                        admanager.OnVideoReward -= GoBonus4;
-                        admanager.OnVideoReward -= GoBonus1;
-                        admanager.OnVideoReward -= GoBonus2;
-                        admanager.OnVideoReward += GoBonus4;
-                        admanager.DisplayRewardedVideoAd();
-                    }
-                    else
-                    {
-                        cConfirmInternet = true;
-                    }
+                        if (t.Result)
+                        {
+                            IAdManager admanager = game.Services.GetService<IAdManager>();
+                            admanager.OnVideoReward -= GoBonus3;
+                            admanager.OnVideoReward -= GoBonus4;
+                            admanager.OnVideoReward -= GoBonus1;
+                            admanager.OnVideoReward -= GoBonus2;
+                            admanager.OnVideoReward += GoBonus4;
+                            admanager.DisplayRewardedVideoAd();
+                        }
+                        else
+                        {
+                            cConfirmInternet = true;
+                        }
+                    });
                 }
             }
             if (faza < 5)
@@ -1048,20 +1057,23 @@ namespace GreatVikingsAdventures
                             {
                                 sfx.Play();
                                 cRagnarNoCase = false;
-                                if (isInternetConnecion())
+                                System.Threading.Tasks.Task.Run(isInternetConnecion).ContinueWith(t =>
                                 {
-                                    IAdManager admanager = game.Services.GetService<IAdManager>();
-                                    admanager.OnVideoReward -= GoBonus3;
-                                    admanager.OnVideoReward -= GoBonus4;
-                                    admanager.OnVideoReward -= GoBonus1;
-                                    admanager.OnVideoReward -= GoBonus2;
-                                    admanager.OnVideoReward += GoBonus1;
-                                    admanager.DisplayRewardedVideoAd();
-                                }
-                                else
-                                {
-                                    cConfirmInternet = true;
-                                }
+                                    if (t.Result)
+                                    {
+                                        IAdManager admanager = game.Services.GetService<IAdManager>();
+                                        admanager.OnVideoReward -= GoBonus3;
+                                        admanager.OnVideoReward -= GoBonus4;
+                                        admanager.OnVideoReward -= GoBonus1;
+                                        admanager.OnVideoReward -= GoBonus2;
+                                        admanager.OnVideoReward += GoBonus1;
+                                        admanager.DisplayRewardedVideoAd();
+                                    }
+                                    else
+                                    {
+                                        cConfirmInternet = true;
+                                    }
+                                });
                             }
                         }
                     }
@@ -1075,20 +1087,23 @@ namespace GreatVikingsAdventures
                             {
                                 sfx.Play();
                                 cRagnarNoCase = false;
-                                if (isInternetConnecion())
+                                System.Threading.Tasks.Task.Run(isInternetConnecion).ContinueWith(t =>
                                 {
-                                    IAdManager admanager = game.Services.GetService<IAdManager>();
-                                    admanager.OnVideoReward -= GoBonus3;
-                                    admanager.OnVideoReward -= GoBonus4;
-                                    admanager.OnVideoReward -= GoBonus1;
-                                    admanager.OnVideoReward -= GoBonus2;
-                                    admanager.OnVideoReward += GoBonus2;
-                                    admanager.DisplayRewardedVideoAd();
-                                }
-                                else
-                                {
-                                    cConfirmInternet = true;
-                                }
+                                    if (t.Result)
+                                    {
+                                        IAdManager admanager = game.Services.GetService<IAdManager>();
+                                        admanager.OnVideoReward -= GoBonus3;
+                                        admanager.OnVideoReward -= GoBonus4;
+                                        admanager.OnVideoReward -= GoBonus1;
+                                        admanager.OnVideoReward -= GoBonus2;
+                                        admanager.OnVideoReward += GoBonus2;
+                                        admanager.DisplayRewardedVideoAd();
+                                    }
+                                    else
+                                    {
+                                        cConfirmInternet = true;
+                                    }
+                                });
                             }
                         }
                     }
@@ -1326,7 +1341,7 @@ namespace GreatVikingsAdventures
 
             if (komunikat == true)
             {
-                if (isInternetConnecion() == false)
+                if (await System.Threading.Tasks.Task.Run(isInternetConnecion) == false)
                 {
                     cConfirmInternet = true;
                     cConfirmVip = false;
@@ -1429,7 +1444,7 @@ namespace GreatVikingsAdventures
 
             if (komunikat == true)
             {
-                if (isInternetConnecion() == false)
+                if (await System.Threading.Tasks.Task.Run(isInternetConnecion) == false)
                 {
                     cConfirmInternet = true;
                     cConfirmVip = false;

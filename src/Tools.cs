@@ -192,7 +192,7 @@ namespace GreatVikingsAdventures
         {
             int mocEnemy = moc;
 
-            Random rand = new Random();
+            Random rand = Random.Shared;
             if (ile == 1)
             {
                 mocEnemy = 10;
@@ -276,8 +276,9 @@ namespace GreatVikingsAdventures
                 Reset();
             }
 
-            // gva.sav is preferred; gva2.sav is used only when the first copy is missing.
-            if (!System.IO.File.Exists(dir) && System.IO.File.Exists(dir2))
+            // gva.sav is preferred; gva2.sav is used when the first copy is missing or shorter than a
+            // whole save, as an interrupted save leaves it.
+            if ((!System.IO.File.Exists(dir) || new System.IO.FileInfo(dir).Length < 34*4) && System.IO.File.Exists(dir2))
             {
                 dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "gva2.sav");
             }

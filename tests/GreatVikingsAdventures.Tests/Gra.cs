@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -130,6 +134,39 @@ namespace GreatVikingsAdventures.Tests
         public void Dispose()
         {
             Game.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The internet for the menu's check, which asks www.google.com: a proxy on this machine that answers every
+    /// request, or one that never answers. Dispose takes it away, and a request still waiting on it fails.
+    /// </summary>
+    sealed class Siec : IDisposable
+    {
+        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly IWebProxy poprzedni = WebRequest.DefaultWebProxy;
+
+        public Siec(bool odpowiada)
+        {
+            listener.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            if (odpowiada)
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        using TcpClient klient = await listener.AcceptTcpClientAsync();
+                        NetworkStream s = klient.GetStream();
+                        await s.ReadAsync(new byte[4096]);
+                        await s.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                    }
+                });
+        }
+
+        public void Dispose()
+        {
+            WebRequest.DefaultWebProxy = poprzedni;
+            listener.Stop();
         }
     }
 }

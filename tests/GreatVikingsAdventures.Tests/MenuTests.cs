@@ -153,7 +153,7 @@ namespace GreatVikingsAdventures.Tests
             Assert.Equal(50, Tools.LoadGame().strzaly);
 
             gra.Tap(Przycisk("sellBt3"));
-            Assert.True(gra.Menu.cConfirmInternet);
+            gra.Until(() => gra.Menu.cConfirmInternet);
         }
 
         [Fact]
@@ -162,12 +162,46 @@ namespace GreatVikingsAdventures.Tests
             using var gra = new Gra();
             gra.HeroSelect();
             gra.Tap(gra.L(1180, 280, 2));
-            Assert.True(gra.Menu.cConfirmInternet);
+            gra.Until(() => gra.Menu.cConfirmInternet);
             gra.Tap(gra.L(657, 400));
             Assert.False(gra.Menu.cConfirmInternet);
             gra.Tap(gra.L(1180, 450, 2));
-            Assert.True(gra.Menu.cConfirmInternet);
+            gra.Until(() => gra.Menu.cConfirmInternet);
             Assert.Equal(25, Tools.LoadGame().runy);
+
+            // a network that does not answer: the game runs on while it is asked, and shows the dialog when it fails
+            gra.Tap(gra.L(657, 400));
+            using (new Siec(odpowiada: false))
+            {
+                var zegar = System.Diagnostics.Stopwatch.StartNew();
+                gra.Tap(gra.L(1180, 280, 2));
+                gra.Frames(5);
+                Assert.True(zegar.Elapsed.TotalSeconds < 5, "the game waited for the network");
+                Assert.False(gra.Menu.cConfirmInternet);
+            }
+            gra.Until(() => gra.Menu.cConfirmInternet);
+        }
+
+        [Fact]
+        public void AnAdGivesItsBonusThenTheButtonWaitsItsTime()
+        {
+            using var siec = new Siec(odpowiada: true);
+            using var gra = new Gra();
+            gra.HeroSelect();
+            gra.Tap(gra.L(1180, 280, 2));
+            gra.Until(() => Tools.LoadGame().runy == 50);
+            gra.Tap(gra.L(1180, 450, 2));
+            gra.Until(() => Tools.LoadGame().zloto == 500);
+
+            long zaDziesiec = System.DateTime.UtcNow.AddMinutes(9.9).Ticks;
+            Assert.True((long)Gra.Pole(gra.Menu, "timeBonus1") > zaDziesiec);
+            Assert.True((long)Gra.Pole(gra.Menu, "timeBonus2") > zaDziesiec);
+            gra.Tap(gra.L(1180, 280, 2));
+            gra.Tap(gra.L(1180, 450, 2));
+            var zegar = System.Diagnostics.Stopwatch.StartNew();
+            gra.Until(() => zegar.Elapsed.TotalSeconds > 1);
+            var h = Tools.LoadGame();
+            Assert.Equal((50, 500), (h.runy, h.zloto));
         }
 
         [Fact]
@@ -176,7 +210,7 @@ namespace GreatVikingsAdventures.Tests
             using var gra = new Gra();
             gra.HeroSelect();
             gra.Tap((Vector2)Gra.Pole(gra.Menu, "vipButton"));
-            Assert.True(gra.Menu.cConfirmInternet); // the no-internet dialog closes the VIP screen here
+            gra.Until(() => gra.Menu.cConfirmInternet); // the no-internet dialog closes the VIP screen here
 
             // with the internet the VIP screen would stay open: its buy button goes to the store
             gra.Menu.cConfirmInternet = false;
