@@ -1199,7 +1199,7 @@ namespace GreatVikingsAdventures
 
             nowTimeW = gameTime.TotalGameTime;
             dtFrameW = nowTimeW - previousFrameChangeTimeW;
-            timePerFrameW = TimeSpan.FromSeconds(0.06666667014360428);
+            timePerFrameW = TimeSpan.FromSeconds(1.0f / 15);
 
             if (dtFrameW > timePerFrameW)
             {
