@@ -30,9 +30,9 @@ namespace GreatVikingsAdventures
         public const int maxHeight = 720;
       
 
-        bool cMainMenu = new bool();
-        bool cGameLevel= new bool();
-        bool cGameBoss = new bool();
+        bool cMainMenu;
+        bool cGameLevel;
+        bool cGameBoss;
 
         Tools.HeroAttr heroAttr;
         int lvl;
@@ -403,7 +403,7 @@ namespace GreatVikingsAdventures
     {
         public enum BlackScreenFinish { Game, Death, Exit, Next }
         public enum JoyState { Clear, Up, Right, Left, Fire }
-        public static bool czyReklama = new bool();
+        public static bool czyReklama;
         public enum StateGame { MainMenu, GameLevel, Quit, Exit, EndGame, GameBoss, LoadingLevel, LoadingBoss, Intro }
         public static StateGame stateGame;
 
