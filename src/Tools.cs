@@ -108,40 +108,40 @@ namespace GreatVikingsAdventures
             int v = (heroAttr.vip == true) ? 1 : 2;
             int r = (heroAttr.ragnarUnlock == true) ? 1 : 2;
             int h = (heroAttr.help == true) ? 1 : 2;
-            f1.Write(BitConverter.GetBytes((int)heroAttr.wersja));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.energia));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.ktHero));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.level));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.level2));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.miecz1));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.miecz2));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.miecz3));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.pkt));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.pktNext));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.pktRozdane));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.pktZebrane));
-            f1.Write(BitConverter.GetBytes((int)r));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.runy));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.strzala1));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.strzala2));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.strzala3));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.strzaly));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.toporek1));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.toporek2));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.toporek3));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.toporki));
-            f1.Write(BitConverter.GetBytes((int)v));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.zloto));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.boss));
-            f1.Write(BitConverter.GetBytes((int)h));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.weapon));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.enemyMoc2));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.enemyMoc3));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.enemyMoc4));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.enemyMoc5));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.ostEnemy));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.countAds));
-            f1.Write(BitConverter.GetBytes((int)heroAttr.purchase));
+            f1.Write(BitConverter.GetBytes(heroAttr.wersja));
+            f1.Write(BitConverter.GetBytes(heroAttr.energia));
+            f1.Write(BitConverter.GetBytes(heroAttr.ktHero));
+            f1.Write(BitConverter.GetBytes(heroAttr.level));
+            f1.Write(BitConverter.GetBytes(heroAttr.level2));
+            f1.Write(BitConverter.GetBytes(heroAttr.miecz1));
+            f1.Write(BitConverter.GetBytes(heroAttr.miecz2));
+            f1.Write(BitConverter.GetBytes(heroAttr.miecz3));
+            f1.Write(BitConverter.GetBytes(heroAttr.pkt));
+            f1.Write(BitConverter.GetBytes(heroAttr.pktNext));
+            f1.Write(BitConverter.GetBytes(heroAttr.pktRozdane));
+            f1.Write(BitConverter.GetBytes(heroAttr.pktZebrane));
+            f1.Write(BitConverter.GetBytes(r));
+            f1.Write(BitConverter.GetBytes(heroAttr.runy));
+            f1.Write(BitConverter.GetBytes(heroAttr.strzala1));
+            f1.Write(BitConverter.GetBytes(heroAttr.strzala2));
+            f1.Write(BitConverter.GetBytes(heroAttr.strzala3));
+            f1.Write(BitConverter.GetBytes(heroAttr.strzaly));
+            f1.Write(BitConverter.GetBytes(heroAttr.toporek1));
+            f1.Write(BitConverter.GetBytes(heroAttr.toporek2));
+            f1.Write(BitConverter.GetBytes(heroAttr.toporek3));
+            f1.Write(BitConverter.GetBytes(heroAttr.toporki));
+            f1.Write(BitConverter.GetBytes(v));
+            f1.Write(BitConverter.GetBytes(heroAttr.zloto));
+            f1.Write(BitConverter.GetBytes(heroAttr.boss));
+            f1.Write(BitConverter.GetBytes(h));
+            f1.Write(BitConverter.GetBytes(heroAttr.weapon));
+            f1.Write(BitConverter.GetBytes(heroAttr.enemyMoc2));
+            f1.Write(BitConverter.GetBytes(heroAttr.enemyMoc3));
+            f1.Write(BitConverter.GetBytes(heroAttr.enemyMoc4));
+            f1.Write(BitConverter.GetBytes(heroAttr.enemyMoc5));
+            f1.Write(BitConverter.GetBytes(heroAttr.ostEnemy));
+            f1.Write(BitConverter.GetBytes(heroAttr.countAds));
+            f1.Write(BitConverter.GetBytes(heroAttr.purchase));
             f1.Flush();
             f1.Close();
         }
@@ -315,7 +315,7 @@ namespace GreatVikingsAdventures
             heroAttr1.pktRozdane = gameInts[p++];
             heroAttr1.pktZebrane = gameInts[p++];
             int r = gameInts[p++];
-            heroAttr1.ragnarUnlock = ((r == 1) ? true : false);
+            heroAttr1.ragnarUnlock = r == 1;
             heroAttr1.runy = gameInts[p++];
             heroAttr1.strzala1 = gameInts[p++];
             heroAttr1.strzala2 = gameInts[p++];
@@ -327,14 +327,14 @@ namespace GreatVikingsAdventures
 
             heroAttr1.toporki = gameInts[p++];
             int v = gameInts[p++];
-            heroAttr1.vip = ((v == 1) ? true : false);
+            heroAttr1.vip = v == 1;
 
             heroAttr1.zloto = gameInts[p++];
             heroAttr1.boss = gameInts[p++];
 
 
             int w = gameInts[p++];
-            heroAttr1.help = ((w == 1) ? true : false);
+            heroAttr1.help = w == 1;
             heroAttr1.weapon = gameInts[p++];
 
             heroAttr1.enemyMoc2 = gameInts[p++];
@@ -365,9 +365,9 @@ namespace GreatVikingsAdventures
             int s = (gameSetup.sfx == true) ? 1 : 2;
             FileOutputStream f = new FileOutputStream(path);
 
-            f.Write(BitConverter.GetBytes((int)gameSetup.wersja));
-            f.Write(BitConverter.GetBytes((int)m));
-            f.Write(BitConverter.GetBytes((int)s));
+            f.Write(BitConverter.GetBytes(gameSetup.wersja));
+            f.Write(BitConverter.GetBytes(m));
+            f.Write(BitConverter.GetBytes(s));
             f.Flush();
             f.Close();
         }
@@ -398,10 +398,8 @@ namespace GreatVikingsAdventures
 
             // 12 bytes = 3 int32 values, matching SaveGameSetup.
             byte[] bytes = new byte[1*12];
-            int r = inStream.Read(bytes);
+            inStream.Read(bytes);
 
-
-            p = 0;
 
             inStream.Close();
 
@@ -410,13 +408,12 @@ namespace GreatVikingsAdventures
             {
                 gameInts[i] = BitConverter.ToInt32(bytes, i * sizeof(uint));
             }
-            p = 0;
 
             gameSetup.wersja = gameInts[p++];
             int m = gameInts[p++];
-            gameSetup.music = ((m == 1) ? true : false);
+            gameSetup.music = m == 1;
             int s = gameInts[p++];
-            gameSetup.sfx = ((s == 1) ? true : false);
+            gameSetup.sfx = s == 1;
 
             return gameSetup;
         }
