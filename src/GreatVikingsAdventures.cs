@@ -354,7 +354,7 @@ namespace GreatVikingsAdventures
                     {
                         MainMenu = null;
                     }
-                    base.Exit();
+                    Exit();
                     Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
                     break;
             }

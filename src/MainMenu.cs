@@ -132,8 +132,8 @@ namespace GreatVikingsAdventures
 
         private void SetupScale()
         {
-            float scaleX = (float)base.GraphicsDevice.Viewport.Width / maxWidth;
-            float scaleY = (float)base.GraphicsDevice.Viewport.Height / maxHeight;
+            float scaleX = (float)GraphicsDevice.Viewport.Width / maxWidth;
+            float scaleY = (float)GraphicsDevice.Viewport.Height / maxHeight;
             float scale = Math.Max(scaleX, scaleY);
 
             Settings.ScreenScale = scale;
@@ -141,8 +141,8 @@ namespace GreatVikingsAdventures
             float targetWidth = maxWidth * scale;
             float targetHeight = maxHeight * scale;
 
-            Settings.ScreenCenterVector = new Vector2((base.GraphicsDevice.Viewport.Width - targetWidth) / 2.0f,
-                                                     (base.GraphicsDevice.Viewport.Height - targetHeight) / 2.0f);
+            Settings.ScreenCenterVector = new Vector2((GraphicsDevice.Viewport.Width - targetWidth) / 2.0f,
+                                                     (GraphicsDevice.Viewport.Height - targetHeight) / 2.0f);
 
         }
         private void Print(SpriteRender spriteRender, SpriteSheet sprite, string text, string color, Vector2 pos, float scale, float sp, float dodY,Color col)
@@ -401,10 +401,10 @@ namespace GreatVikingsAdventures
 
         private void DrawConfirm(SpriteRender spriteRender)
         {
-            float ppX = base.GraphicsDevice.Viewport.Width / 10 + 1;
-            if (ppX < (base.GraphicsDevice.Viewport.Height / 10 + 1))
+            float ppX = GraphicsDevice.Viewport.Width / 10 + 1;
+            if (ppX < (GraphicsDevice.Viewport.Height / 10 + 1))
             {
-                ppX = base.GraphicsDevice.Viewport.Height / 10 + 1;
+                ppX = GraphicsDevice.Viewport.Height / 10 + 1;
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
@@ -436,10 +436,10 @@ namespace GreatVikingsAdventures
         private void DrawConfirmInternet(SpriteRender spriteRender)
         {
             cConfirmVip = false;
-            float ppX = base.GraphicsDevice.Viewport.Width / 10 + 1;
-            if (ppX < (base.GraphicsDevice.Viewport.Height / 10 + 1))
+            float ppX = GraphicsDevice.Viewport.Width / 10 + 1;
+            if (ppX < (GraphicsDevice.Viewport.Height / 10 + 1))
             {
-                ppX = base.GraphicsDevice.Viewport.Height / 10 + 1;
+                ppX = GraphicsDevice.Viewport.Height / 10 + 1;
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
@@ -479,10 +479,10 @@ namespace GreatVikingsAdventures
         private void DrawShop(SpriteRender spriteRender)
         {
             int pc = -40;
-            float ppX = base.GraphicsDevice.Viewport.Width / 10 + 1;
-            if (ppX < (base.GraphicsDevice.Viewport.Height / 10 + 1))
+            float ppX = GraphicsDevice.Viewport.Width / 10 + 1;
+            if (ppX < (GraphicsDevice.Viewport.Height / 10 + 1))
             {
-                ppX = base.GraphicsDevice.Viewport.Height / 10 + 1;
+                ppX = GraphicsDevice.Viewport.Height / 10 + 1;
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
@@ -529,10 +529,10 @@ namespace GreatVikingsAdventures
 
         private void DrawVip(SpriteRender spriteRender)
         {
-            float ppX = base.GraphicsDevice.Viewport.Width / 10 + 1;
-            if (ppX < (base.GraphicsDevice.Viewport.Height / 10 + 1))
+            float ppX = GraphicsDevice.Viewport.Width / 10 + 1;
+            if (ppX < (GraphicsDevice.Viewport.Height / 10 + 1))
             {
-                ppX = base.GraphicsDevice.Viewport.Height / 10 + 1;
+                ppX = GraphicsDevice.Viewport.Height / 10 + 1;
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
@@ -568,15 +568,15 @@ namespace GreatVikingsAdventures
                 t.Y = 0 + s.Origin.Y + dy;
             }
 
-            if (t.X + (s.Size.X - s.Origin.X) * Settings.ScreenScale > base.GraphicsDevice.Viewport.Width)
+            if (t.X + (s.Size.X - s.Origin.X) * Settings.ScreenScale > GraphicsDevice.Viewport.Width)
             {
-                t.X -= t.X + (s.Size.X - s.Origin.X) * Settings.ScreenScale - base.GraphicsDevice.Viewport.Width;
+                t.X -= t.X + (s.Size.X - s.Origin.X) * Settings.ScreenScale - GraphicsDevice.Viewport.Width;
 
             }
 
-            if (t.Y + (s.Size.Y - s.Origin.Y) * Settings.ScreenScale > base.GraphicsDevice.Viewport.Height)
+            if (t.Y + (s.Size.Y - s.Origin.Y) * Settings.ScreenScale > GraphicsDevice.Viewport.Height)
             {
-                t.Y -= t.Y + (s.Size.Y - s.Origin.Y) * Settings.ScreenScale - base.GraphicsDevice.Viewport.Height;
+                t.Y -= t.Y + (s.Size.Y - s.Origin.Y) * Settings.ScreenScale - GraphicsDevice.Viewport.Height;
             }
 
             return t;
@@ -775,10 +775,10 @@ namespace GreatVikingsAdventures
 
    
 
-            float pp = base.GraphicsDevice.Viewport.Width / 10 + 1;
-            if (pp < (base.GraphicsDevice.Viewport.Height / 10 + 1))
+            float pp = GraphicsDevice.Viewport.Width / 10 + 1;
+            if (pp < (GraphicsDevice.Viewport.Height / 10 + 1))
             {
-                pp = base.GraphicsDevice.Viewport.Height / 10 + 1;
+                pp = GraphicsDevice.Viewport.Height / 10 + 1;
             }
             int alph = (int)MathHelper.Clamp(mAlphaValue, 0, 255);
             Color p = new Color(255, 255, 255, alph);
