@@ -841,18 +841,14 @@ namespace GreatVikingsAdventures
 
             if (cConfirmShop)
             {
-                Vector2 buttonShop = button4;
-                Vector2 sell1 = sellBt1;
-                Vector2 sell2 = sellBt2;
-
-                if (TouchSelect(new Rectangle((int)buttonShop.X, (int)buttonShop.Y, (int)((shopTexture.Sprite("bt2").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("bt2").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
+                if (TouchSelect(new Rectangle((int)button4.X, (int)button4.Y, (int)((shopTexture.Sprite("bt2").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("bt2").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
                 {
                     sfx.Play();
                     cConfirmShop = false;
                     cRagnarNoCase = false;
                 }
 
-                if (TouchSelect(new Rectangle((int)sell1.X-88, (int)sell1.Y, (int)((shopTexture.Sprite("button3").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("button3").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
+                if (TouchSelect(new Rectangle((int)sellBt1.X-88, (int)sellBt1.Y, (int)((shopTexture.Sprite("button3").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("button3").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
                 {
                     sfx.Play();
                     cRagnarNoCase = false;
@@ -868,7 +864,7 @@ namespace GreatVikingsAdventures
                     }
                 }
 
-                if (TouchSelect(new Rectangle((int)sell2.X-88, (int)sell2.Y, (int)((shopTexture.Sprite("button3").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("button3").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
+                if (TouchSelect(new Rectangle((int)sellBt2.X-88, (int)sellBt2.Y, (int)((shopTexture.Sprite("button3").Size.X) * Settings.ScreenScale), (int)((shopTexture.Sprite("button3").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
                 {
                     sfx.Play();
                     cRagnarNoCase = false;
