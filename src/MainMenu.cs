@@ -408,15 +408,15 @@ namespace GreatVikingsAdventures
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
-            Vector2 pain = new Vector2(maxWidth / 2 - confirmTexture.Sprite("panel1").Size.X / 2, 170);
-            spriteRender.Draw(confirmTexture.Sprite("panel1"), pain * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
-            spriteRender.Draw(confirmTexture.Sprite("ik2"), (pain + new Vector2(342, 67)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
-            spriteRender.Draw(confirmTexture.Sprite("nap1"), (pain + new Vector2(117, 102)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Vector2 panel = new Vector2(maxWidth / 2 - confirmTexture.Sprite("panel1").Size.X / 2, 170);
+            spriteRender.Draw(confirmTexture.Sprite("panel1"), panel * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            spriteRender.Draw(confirmTexture.Sprite("ik2"), (panel + new Vector2(342, 67)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            spriteRender.Draw(confirmTexture.Sprite("nap1"), (panel + new Vector2(117, 102)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            Vector2 ok = (pain + new Vector2(122, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
+            Vector2 ok = (panel + new Vector2(122, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
             spriteRender.Draw(confirmTexture.Sprite("bt1"), ok, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            Vector2 cancel = (pain + new Vector2(286, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
+            Vector2 cancel = (panel + new Vector2(286, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
             spriteRender.Draw(confirmTexture.Sprite("bt2"), cancel, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
             if (TouchSelect(new Rectangle((int)ok.X, (int)ok.Y, (int)((confirmTexture.Sprite("bt1").Size.X) * Settings.ScreenScale), (int)((confirmTexture.Sprite("bt1").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
@@ -443,9 +443,9 @@ namespace GreatVikingsAdventures
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
-            Vector2 pain = new Vector2(maxWidth / 2 - confirmTexture.Sprite("panel1").Size.X / 2, 170);
-            spriteRender.Draw(confirmTexture.Sprite("panel1"), pain * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
-            spriteRender.Draw(confirmTexture.Sprite("ik3"), (pain + new Vector2(306, 83)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Vector2 panel = new Vector2(maxWidth / 2 - confirmTexture.Sprite("panel1").Size.X / 2, 170);
+            spriteRender.Draw(confirmTexture.Sprite("panel1"), panel * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            spriteRender.Draw(confirmTexture.Sprite("ik3"), (panel + new Vector2(306, 83)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
             string komu1 = "nap3";
             if (cConfirmPurchaseOk)
             {
@@ -461,9 +461,9 @@ namespace GreatVikingsAdventures
             {
                 komu1 = "nap6";
             }
-            spriteRender.Draw(confirmTexture.Sprite(komu1), (pain + new Vector2(108, 110)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            spriteRender.Draw(confirmTexture.Sprite(komu1), (panel + new Vector2(108, 110)) * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            Vector2 ok = (pain + new Vector2(207, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
+            Vector2 ok = (panel + new Vector2(207, 200)) * Settings.ScreenScale + Settings.ScreenCenterVector;
             spriteRender.Draw(confirmTexture.Sprite("bt3"), ok, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
             if (TouchSelect(new Rectangle((int)ok.X, (int)ok.Y, (int)((confirmTexture.Sprite("bt2").Size.X) * Settings.ScreenScale), (int)((confirmTexture.Sprite("bt2").Size.Y) * Settings.ScreenScale)), TouchLocationState.Pressed))
@@ -486,16 +486,16 @@ namespace GreatVikingsAdventures
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
-            Vector2 pain = new Vector2(maxWidth / 2, 100);
-            spriteRender.Draw(shopTexture.Sprite("nap1"), pain * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Vector2 panel = new Vector2(maxWidth / 2, 100);
+            spriteRender.Draw(shopTexture.Sprite("nap1"), panel * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            Vector2 pain2 = new Vector2(maxWidth / 2 - 220, 220 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
-            spriteRender.Draw(shopTexture.Sprite("we2"), pain2, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
-            Print(spriteRender, font, "+" + sklepIleBroni, "7", pain2 + new Vector2(-10, 156)*Settings.ScreenScale, 1, -1, 0, Color.White);
+            Vector2 panel2 = new Vector2(maxWidth / 2 - 220, 220 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
+            spriteRender.Draw(shopTexture.Sprite("we2"), panel2, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Print(spriteRender, font, "+" + sklepIleBroni, "7", panel2 + new Vector2(-10, 156)*Settings.ScreenScale, 1, -1, 0, Color.White);
 
-            Vector2 pain3 = new Vector2(maxWidth / 2 + 220, 220 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
-            spriteRender.Draw(shopTexture.Sprite("we3"), pain3, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
-            Print(spriteRender, font, "+" + sklepIleBroni, "7", pain3 + new Vector2(-10, 156) * Settings.ScreenScale, 1, -1, 0, Color.White);
+            Vector2 panel3 = new Vector2(maxWidth / 2 + 220, 220 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
+            spriteRender.Draw(shopTexture.Sprite("we3"), panel3, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Print(spriteRender, font, "+" + sklepIleBroni, "7", panel3 + new Vector2(-10, 156) * Settings.ScreenScale, 1, -1, 0, Color.White);
 
             sellBt1 = new Vector2(maxWidth / 2 - 220, 490 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
             spriteRender.Draw(shopTexture.Sprite("button3"), sellBt1, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
@@ -511,8 +511,8 @@ namespace GreatVikingsAdventures
             sellBt4 = new Vector2(maxWidth / 2 + 220, 600 + pc) * Settings.ScreenScale + Settings.ScreenCenterVector;
             spriteRender.Draw(shopTexture.Sprite("button4"), sellBt4, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            Print(spriteRender, font, heroAttr.strzaly.ToString(), "7", pain2 + new Vector2(-55, 50)*Settings.ScreenScale, 1, -1, 0, Color.White);
-            Print(spriteRender, font, heroAttr.toporki.ToString(), "7", pain3 + new Vector2(-55, 50) * Settings.ScreenScale, 1, -1, 0, Color.White);
+            Print(spriteRender, font, heroAttr.strzaly.ToString(), "7", panel2 + new Vector2(-55, 50)*Settings.ScreenScale, 1, -1, 0, Color.White);
+            Print(spriteRender, font, heroAttr.toporki.ToString(), "7", panel3 + new Vector2(-55, 50) * Settings.ScreenScale, 1, -1, 0, Color.White);
 
             button4 = GetScalePos(new Vector2(maxWidth - 140, 52) * Settings.ScreenScale + Settings.ScreenCenterVector * 2, shopTexture.Sprite("bt2"), 0, 0);
             spriteRender.Draw(shopTexture.Sprite("bt2"), button4, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
@@ -536,11 +536,11 @@ namespace GreatVikingsAdventures
             }
             spriteRender.Draw(confirmTexture.Sprite("bg55"), new Vector2(0, 0), Color.White, 0.0f, ppX, SpriteEffects.None);
 
-            Vector2 pain = new Vector2(maxWidth / 2, 100);
-            spriteRender.Draw(shopTexture.Sprite("nap2"), pain * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            Vector2 panel = new Vector2(maxWidth / 2, 100);
+            spriteRender.Draw(shopTexture.Sprite("nap2"), panel * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
-            pain = new Vector2(maxWidth / 2, maxHeight / 2);
-            spriteRender.Draw(shopTexture.Sprite("vip"), pain * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
+            panel = new Vector2(maxWidth / 2, maxHeight / 2);
+            spriteRender.Draw(shopTexture.Sprite("vip"), panel * Settings.ScreenScale + Settings.ScreenCenterVector, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
 
             button4 = GetScalePos(new Vector2(maxWidth - 140, 52) * Settings.ScreenScale + Settings.ScreenCenterVector * 2, shopTexture.Sprite("bt2"), 0, 0);
             spriteRender.Draw(shopTexture.Sprite("bt2"), button4, Color.White, 0.0f, Settings.ScreenScale, SpriteEffects.None);
