@@ -101,9 +101,7 @@ namespace GreatVikingsAdventures
 			var dataFile = Path.ChangeExtension(imageResource, "txt");
 			
 			Texture2D texture2D;
-			Stream stream = null;
-
-            stream = Game.Activity.Assets.Open(imageResource);
+            Stream stream = Game.Activity.Assets.Open(imageResource);
             texture2D = Texture2D.FromStream(graphicsDevice, stream);
             stream.Dispose();
             
@@ -128,7 +126,7 @@ namespace GreatVikingsAdventures
 					throw new InvalidDataException ("Incorrect format data in spritesheet data file");
 				}
                 // Only "1" marks a rotated frame; any other integer means unrotated.
-                bool s = (int.Parse(parts[1]) == 1);
+                bool isRotated = (int.Parse(parts[1]) == 1);
                 var name = parts [0];
 				var sourceRect = new Rectangle (
 					int.Parse (parts [2]),
@@ -144,7 +142,7 @@ namespace GreatVikingsAdventures
 					float.Parse (parts [8], CultureInfo.InvariantCulture),
 					float.Parse (parts [9], CultureInfo.InvariantCulture)
 				);
-			    var sprite = new SpriteFrame (texture2D, sourceRect, size, pivot, s);
+			    var sprite = new SpriteFrame (texture2D, sourceRect, size, pivot, isRotated);
 				spriteSheet.Add (name, sprite);
 			}
 			return spriteSheet;
@@ -176,7 +174,7 @@ namespace GreatVikingsAdventures
 				// silently here.
 				if (parts.Length == 10) 
 				{
-                    bool s = (int.Parse(parts[1]) == 1);
+                    bool isRotated = (int.Parse(parts[1]) == 1);
                     var name = parts [0];
 					var sourceRect = new Rectangle (
 						int.Parse (parts [2]),
@@ -192,7 +190,7 @@ namespace GreatVikingsAdventures
 						float.Parse (parts [8], CultureInfo.InvariantCulture),
 						float.Parse (parts [9], CultureInfo.InvariantCulture)
 					);
-				    var sprite = new SpriteFrame (texture2D, sourceRect, size, pivot, s);
+				    var sprite = new SpriteFrame (texture2D, sourceRect, size, pivot, isRotated);
 					spriteSheet.Add (name, sprite);
 				}
 			}
