@@ -90,7 +90,6 @@ namespace GreatVikingsAdventures
         public void Update(GameTime gameTime)
         {
             gameFullTime = gameTime;
-            long nowticks = DateTime.UtcNow.Ticks;
 
             nowTimeZ = gameTime.TotalGameTime;
             dtFrameZ = nowTimeZ - previousFrameChangeTimeZ;
