@@ -280,7 +280,7 @@ namespace GreatVikingsAdventures
             // whole save, as an interrupted save leaves it.
             if ((!System.IO.File.Exists(dir) || new System.IO.FileInfo(dir).Length < 34*4) && System.IO.File.Exists(dir2))
             {
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "gva2.sav");
+                dir = dir2;
             }
 
             FileInputStream inStream = new FileInputStream(dir);
